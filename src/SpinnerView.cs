@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SpinnerView : MonoBehaviour
+{
+    void Start()
+    {
+		
+	}
+	
+	void Update()
+    {
+		
+	}
+}
