@@ -1,5 +1,4 @@
 using DG.Tweening;
-using I2.Loc;
 using NORRELIX.Utilities;
 using NORRELIX.Utilities.MessageBus;
 using UnityEngine;
@@ -151,11 +150,11 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
     void IncreaseSpinnerSpeed(float swipeSpeed)
     {
         // A clockwise swipe arrives as a negative speed, so this sum can slow or reverse the
-        // spinner; the cap applies only to positive values.
+        // spinner; the cap applies in both directions.
         float afterSpeed = spinner.CurrentRPM + swipeSpeed;
-        if (afterSpeed > maxSpinnerSpeed)
+        if (Mathf.Abs(afterSpeed) > maxSpinnerSpeed)
         {
-            afterSpeed = maxSpinnerSpeed;
+            afterSpeed = Mathf.Sign(afterSpeed) * maxSpinnerSpeed;
         }
         spinner.SetRPM(afterSpeed);
     }

@@ -1,6 +1,4 @@
 using GameFramework.Messaging;
-using GameFramework.GameStructure.BackgroundDynamic.ObjectModel;
-using GameFramework.GameStructure.Characters.ObjectModel;
 using UnityEngine;
 
 public class SpinnerItemChangeMessage : BaseMessage

@@ -1,0 +1,6 @@
+public enum SpinnerUpgradeType
+{
+    MaximumSpeed,
+    FrictionReduction,
+    IdleGain
+}
