@@ -93,7 +93,7 @@ public class GameScene
 
     public void Wait(float seconds)
     {
-        for (int i = 0; i < Frames(seconds); i++) EngineLoop.Frame(FrameTime);
+        for (int i = Frames(seconds); i > 0; i--) EngineLoop.Frame(FrameTime);
     }
 
     /// <summary>

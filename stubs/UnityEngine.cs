@@ -219,7 +219,10 @@ namespace UnityEngine
             values.Clear();
             if (!File.Exists(FileName)) return;
             foreach (var line in File.ReadAllLines(FileName))
-                values[line[..line.IndexOf('=')]] = line[(line.IndexOf('=') + 1)..];
+            {
+                int split = line.IndexOf('=');
+                values[line[..split]] = line[(split + 1)..];
+            }
         }
 
         public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) ? int.Parse(v, CultureInfo.InvariantCulture) : defaultValue;
