@@ -210,6 +210,7 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
                 break;
         }
         RefreshGameLimits();
+        SavePlayerProgress();
     }
 
     private void RefreshGameLimits(bool sendMessage = true)

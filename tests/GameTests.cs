@@ -140,6 +140,10 @@ public class GameTests
         Assert.Contains("Coins: 276 | RPM: 0 | Swipes left: 5 | Multiplier: x2", Screen);
         Assert.Equal(138, GameManager.Instance.Player.HighScore);
         Assert.Equal("IdleGain: 4, next 8, price 8100", scene.Upgrade(SpinnerUpgradeType.IdleGain));
+
+        // The OS may end the app without a quit.
+        scene = new GameScene();
+        Assert.Equal("IdleGain: 8, next 16, price 19200", scene.Upgrade(SpinnerUpgradeType.IdleGain));
     }
 
     [Fact]
