@@ -123,7 +123,7 @@ public class GameScene
     {
         var manager = SpinnerGameManager.Instance;
         Then(() => manager.UpgradeSpinner(type));
-        return $"{type}: {manager.GetCurrentSpinnerUpgradeValue(type)}, next {manager.GetNextSpinnerUpgradgeValue(type)}, price {manager.GetPriceForNextSpinnerUpgrade(type)}";
+        return $"{type}: {manager.GetCurrentSpinnerUpgradeValue(type)}, next {manager.GetNextSpinnerUpgradeValue(type)}, price {manager.GetPriceForNextSpinnerUpgrade(type)}";
     }
 
     /// <summary>

@@ -171,7 +171,7 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
         return 0;
     }
 
-    public int GetNextSpinnerUpgradgeValue(SpinnerUpgradeType ofType)
+    public int GetNextSpinnerUpgradeValue(SpinnerUpgradeType ofType)
     {
         switch (ofType)
         {
