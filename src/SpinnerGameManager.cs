@@ -227,36 +227,36 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
     }
     public int GetCurrentMaximumSpinnerSpeed()
     {
-        int highest = (int)numUpgrade.x;
+        int count = (int)numUpgrade.x;
         // Equals n + n(n-1)/2 + 1: for counts 0, 1, 2, 3 this gives 1, 2, 4, 7.
-        return highest + highest * (highest - 1) / 2 + 1;
+        return count + count * (count - 1) / 2 + 1;
     }
     public int GetNextMaximumSpinnerSpeed()
     {
-        int highest = (int)numUpgrade.x + 1;
-        return highest + highest * (highest - 1) / 2 + 1;
+        int count = (int)numUpgrade.x + 1;
+        return count + count * (count - 1) / 2 + 1;
     }
     public int GetCurrentFrictionReduction()
     {
-        int highest = (int)numUpgrade.y;
+        int count = (int)numUpgrade.y;
         // Example: 3 friction upgrades give 15, which is then scaled by frictionRatioPerStep.
-        return (int)(5f * highest);
+        return (int)(5f * count);
     }
     public int GetNextFrictionReduction()
     {
-        int highest = (int)numUpgrade.y + 1;
-        return (int)(5f * highest);
+        int count = (int)numUpgrade.y + 1;
+        return (int)(5f * count);
     }
     public int GetCurrentIdleGain()
     {
-        int highest = (int)numUpgrade.z;
+        int count = (int)numUpgrade.z;
         // Doubles per upgrade: 0 gives 1, 3 gives 8.
-        return (int)Mathf.Pow(2f, highest);
+        return (int)Mathf.Pow(2f, count);
     }
     public int GetNextIdleGain()
     {
-        int highest = (int)numUpgrade.z + 1;
-        return (int)Mathf.Pow(2f, highest);
+        int count = (int)numUpgrade.z + 1;
+        return (int)Mathf.Pow(2f, count);
     }
     public long GetBasePriceUpgrade(int currentUpgrade)
     {
