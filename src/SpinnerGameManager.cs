@@ -6,6 +6,8 @@ using UnityEngine.UI;
 using GameFramework.Preferences;
 using GameFramework.GameStructure.GameItems.ObjectModel;
 using GameFramework.GameStructure;
+using GameFramework.GameStructure.Levels;
+using GameFramework.UI.Dialogs.Components;
 
 /// <summary>
 /// Drives one round: swipes add speed up to a cap, a round ends when the spinner stops, and
@@ -93,7 +95,7 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
 
     public int GetCoinsRewardForWatchingVideoAds()
     {
-        var highest = Mathf.Max(GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.HighScore, 50);
+        var highest = Mathf.Max(GameManager.Instance.Player.HighScore, 50);
         // Integer division, so the pivot only rises every 50 points; highest is clamped to at
         // least 50, so pivot is at least 1.
         var pivot = Mathf.FloorToInt(highest / 50);
@@ -104,7 +106,7 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
 
     public int GetCoinsRewardForFreePrize()
     {
-        var highest = Mathf.Max(GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.HighScore, 50);
+        var highest = Mathf.Max(GameManager.Instance.Player.HighScore, 50);
         var pivot = Mathf.FloorToInt(highest / 50);
         return highest * pivot * gameConfig.baseCoinsForFreePrize;
     }
@@ -305,9 +307,9 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
     {
         // The score is rewritten from the spinner every frame, so it always shows whole rotations
         // of the current round.
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.Score = (int)spinner.RoundSpinned;
+        GameManager.Instance.Player.Score = (int)spinner.RoundSpinned;
         uiHandler.UpdateUI();
-        if (GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.Score > GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.HighScore)
+        if (GameManager.Instance.Player.Score > GameManager.Instance.Player.HighScore)
         {
             uiHandler.ShowNewBest();
         }
@@ -315,7 +317,7 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
 
     public void RewardCoins(int rewardCoins)
     {
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.AddCoins(rewardCoins);
+        GameManager.Instance.Player.AddCoins(rewardCoins);
         uiHandler.ShowRewardCoinsAnimation(rewardCoins);
     }
 
@@ -351,14 +353,14 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
         hasSpinned = false;
         uiHandler.EndRound();
 
-        if (GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.Score > GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.HighScore)
+        if (GameManager.Instance.Player.Score > GameManager.Instance.Player.HighScore)
         {
-            GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.HighScore = GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.Score;
+            GameManager.Instance.Player.HighScore = GameManager.Instance.Player.Score;
         }
 
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.Levels.LevelManager>.Instance.EndLevel(true);
+        LevelManager.Instance.EndLevel(true);
 
-        GameFramework.GameObjects.Components.Singleton<GameFramework.UI.Dialogs.Components.GameOver>.Instance.Show(true);
+        GameOver.Instance.Show(true);
     }
 
     public void StartNewRound()
@@ -372,8 +374,8 @@ public class SpinnerGameManager : MonoSingleton<SpinnerGameManager>
         spinner.Reset();
         uiHandler.StartNewRound();
 
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.Score = 0;
+        GameManager.Instance.Player.Score = 0;
 
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.Levels.LevelManager>.Instance.StartLevel();
+        LevelManager.Instance.StartLevel();
     }
 }
