@@ -7,6 +7,10 @@ using UnityEngine.UI;
 using Advertisement = UnityEngine.Advertisements.Advertisement;
 using GameFramework.GameObjects.Components;
 using GameFramework.UI.Dialogs.Components;
+using GameFramework.GameStructure;
+using GameFramework.Preferences;
+using System.Collections.Generic;
+using UnityEngine.Analytics;
 
 /// <summary>
 /// Results dialog: saves progress, pays score times multiplier, and shows a video ad on every fifth
@@ -30,37 +34,37 @@ public class SpinnerGameOverUI : GameOver
 
     public override void Show(bool isWon)
     {
-        var level = GameFramework.GameStructure.GameManager.Instance.Levels.Selected;
+        var level = GameManager.Instance.Levels.Selected;
 
         // The level score is copied before the prefs saves below, so the saved level holds this
         // round's score.
-        level.Score = GameFramework.GameStructure.GameManager.Instance.Player.Score;
+        level.Score = GameManager.Instance.Player.Score;
 
         lbNewBest.gameObject.SetActive(false);
         btnCollect.gameObject.SetActive(false);
         goMultiplier.gameObject.SetActive(false);
 
-        DialogInstance.Show(null, null, null, null, null, null, null, null, false, GameFramework.UI.Dialogs.Components.DialogInstance.DialogButtonsType.Custom, null);
+        DialogInstance.Show(null, null, null, null, null, null, null, null, false, DialogInstance.DialogButtonsType.Custom, null);
 
-        if (GameFramework.GameStructure.GameManager.Instance.TimesPlayedForRatingPrompt == TimesPlayedBeforeRatingPrompt)
+        if (GameManager.Instance.TimesPlayedForRatingPrompt == TimesPlayedBeforeRatingPrompt)
         {
             GameFeedback feedback = new GameFeedback();
             feedback.GameFeedbackAssumeTheyLikeOptional();
         }
 
-        UnityEngine.Analytics.Analytics.CustomEvent("GameOver", new System.Collections.Generic.Dictionary<string, object> { { "score", level.Score } });
+        Analytics.CustomEvent("GameOver", new Dictionary<string, object> { { "score", level.Score } });
 
-        GameFramework.GameStructure.GameManager.Instance.Player.UpdatePlayerPrefs();
+        GameManager.Instance.Player.UpdatePlayerPrefs();
 
         level.UpdatePlayerPrefs();
 
         // Save all data
-        GameFramework.Preferences.PreferencesFactory.Save();
+        PreferencesFactory.Save();
 
         // Get current multiplier value
         lbMultiplier.text = string.Format("x{0}", SpinnerGameManager.Instance.GetCurrentMultiplier());
         // Get reward from Multiplier * Points earned during round
-        rewardCoins = GameFramework.GameStructure.GameManager.Instance.Player.Score * SpinnerGameManager.Instance.GetCurrentMultiplier();
+        rewardCoins = GameManager.Instance.Player.Score * SpinnerGameManager.Instance.GetCurrentMultiplier();
 
         // The counter lives on this dialog instance and is not saved, so it restarts at 0 on each
         // launch.
@@ -80,12 +84,12 @@ public class SpinnerGameOverUI : GameOver
     private IEnumerator C_ShowScoreAnimation()
     {
         yield return null;
-        var score = GameFramework.GameStructure.GameManager.Instance.Player.Score;
+        var score = GameManager.Instance.Player.Score;
         lbScore.DOText(score.ToString(), scoreAnimationDuration, false, ScrambleMode.Numerals).Play();
         yield return new WaitForSeconds(scoreAnimationDuration);
 
         // A differing OldHighScore means EndRound raised the best this round.
-        if (GameFramework.GameStructure.GameManager.Instance.Player.OldHighScore != GameFramework.GameStructure.GameManager.Instance.Player.HighScore)
+        if (GameManager.Instance.Player.OldHighScore != GameManager.Instance.Player.HighScore)
         {
             lbHighscore.gameObject.SetActive(false);
             lbNewBest.gameObject.SetActive(true);
@@ -95,7 +99,7 @@ public class SpinnerGameOverUI : GameOver
         {
             lbNewBest.gameObject.SetActive(false);
             lbHighscore.gameObject.SetActive(true);
-            lbHighscore.text = string.Format("BEST: {0}", GameFramework.GameStructure.GameManager.Instance.Player.HighScore);
+            lbHighscore.text = string.Format("BEST: {0}", GameManager.Instance.Player.HighScore);
         }
     }
 
@@ -125,9 +129,9 @@ public class SpinnerGameOverUI : GameOver
         // collecting.
         SpinnerGameManager.Instance.RewardCoins(rewardCoins);
 
-        GameFramework.GameObjects.Components.Singleton<GameFramework.GameStructure.GameManager>.Instance.Player.UpdatePlayerPrefs();
+        GameManager.Instance.Player.UpdatePlayerPrefs();
         // Save all data
-        GameFramework.Preferences.PreferencesFactory.Save();
+        PreferencesFactory.Save();
 
         // The new round starts before the dialog closes, so the spinner is already reset when it
         // closes.
