@@ -55,11 +55,11 @@ public class SpinnerInputHandler : MonoBehaviour
     {
         if (beginPos != endPos)
         {
-            float beginAngle = Mathf.Atan2(beginPos.x - spinnerPos.x, beginPos.y - spinnerPos.y) * 180 / 3.1415927f;
+            float beginAngle = Mathf.Atan2(beginPos.x - spinnerPos.x, beginPos.y - spinnerPos.y) * 180 / Mathf.PI;
 
             if (beginAngle < 0)
                 beginAngle += 360;
-            float endAngle = Mathf.Atan2(endPos.x - spinnerPos.x, endPos.y - spinnerPos.y) * 180 / 3.1415927f;
+            float endAngle = Mathf.Atan2(endPos.x - spinnerPos.x, endPos.y - spinnerPos.y) * 180 / Mathf.PI;
 
             if (endAngle < 0)
                 endAngle += 360;
