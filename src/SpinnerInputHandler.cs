@@ -75,7 +75,7 @@ public class SpinnerInputHandler : MonoBehaviour
             {
                 endAngle += 360;
             }
-            return endAngle - beginAngle > 0 ? true : false;
+            return endAngle - beginAngle > 0;
         }
         else
         {
@@ -90,7 +90,7 @@ public class SpinnerInputHandler : MonoBehaviour
 
         float swipeDistance = swipe.distance;
         // The distance is in inches, so speed does not depend on screen density.
-        swipeDistance /= (screenDPI);
+        swipeDistance /= screenDPI;
         if (durationForSwipe == 0)
         {
             return 0;

@@ -54,7 +54,7 @@ public class SpinnerUIHandler : MonoBehaviour
 
         // Divides by zero until StartNewRound sets spinForNextMultiplier; the float result is then
         // clamped.
-        float progress = Mathf.Clamp01((float)manager.GetCurrentRoundSpinned() / (float)spinForNextMultiplier);
+        float progress = Mathf.Clamp01((float)manager.GetCurrentRoundSpinned() / spinForNextMultiplier);
         progressbarFillerImage.fillAmount = progress;
 
         // Animate the increase of the multiplier & new threshold for multiplier
@@ -109,7 +109,7 @@ public class SpinnerUIHandler : MonoBehaviour
         spinForNextMultiplier = manager.GetSpinToUnlockNextMultiplier();
         lbMultiplier.text = string.Format("x{0}", manager.GetCurrentMultiplier());
 
-        float progress = Mathf.Clamp01((float)manager.GetCurrentRoundSpinned() / (float)spinForNextMultiplier);
+        float progress = Mathf.Clamp01((float)manager.GetCurrentRoundSpinned() / spinForNextMultiplier);
         progressbarFillerImage.fillAmount = progress;
         isPlayingMultiplierAnimation = false;
         lbUpgradedNotification.gameObject.SetActive(true);
